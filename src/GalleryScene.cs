@@ -104,7 +104,7 @@ public class GalleryScene : BaseScene {
     }
 
     protected GalleryButton CreateGalleryButtonFromImage(GridContainer container, GalleryButtonType buttonType, ImageTexture image, Vector2 buttonSize, bool showDoneIcon) {
-        var scene = GD.Load<PackedScene>("res://classes/scenes/gameChoose/" + (buttonType == GalleryButtonType.ColoringButton ? "ColoringGalleryButton.tscn" : "PuzzleGalleryButton.tscn")).Instance();
+        var scene = GD.Load<PackedScene>("res://classes/scenes/gameChoose/" + (buttonType == GalleryButtonType.Coloring ? "ColoringGalleryButton.tscn" : "PuzzleGalleryButton.tscn")).Instance();
 
         var button = scene as GalleryButton;
         button.RectSize = button.RectMinSize = buttonSize;

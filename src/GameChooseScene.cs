@@ -59,6 +59,7 @@ public class GameChooseScene : BaseScene
         ShowProperButtonConainer(currentQe);
         SetupLevelButtons();
         upperPanel.RunAnimation();
+        RunMapAnimation();
 
         // Runs after SetupLevelButtons so the stars it animates have already been made visible.
         RunBestScoreAnimation();

@@ -41,20 +41,20 @@ public class ItemMatchingGameScene : GameScene
 
     private void OnHelpButtonClick()
     {
-        _ = animatedHelpButton.PlaySpeakAnimation("connect_items.mp3");
+        animatedHelpButton.PlaySpeakAnimation("connect_items.mp3");
     }
 
     private void CreateItems()
     {
         // Pairs are built from the left-side elements; the right side always shows the matching
-        // country or the continent of that country.
+        // country, as its flag or its shape.
         GameMode gameMode = GameChooseScene.SharedInfo.gameMode;
         (uint left, uint right) = GetLeftAndRightQuizElement(gameMode.GetQuizElement());
 
         //items on the left side
         HashSet<int> leftIds = Utils.GetMapElementsIds(left, gameMode.GetRegionFlag(), false);
         //special case: famous places without a country cannot be matched
-        if (left == (uint)QuizElementEnum.FAMOUS_PLACES)
+        if (left == (uint)QuizElementEnum.famousPlace)
         {
             leftIds.RemoveWhere((int id) => !DefinitionManager.GetFamousPlaceDefinition(id).HasCountry());
         }
@@ -112,27 +112,27 @@ public class ItemMatchingGameScene : GameScene
     }
 
     /// <summary>
-    /// Continents pairs famous places with continents, famous places pairs them with countries, and
-    /// every other element pairs countries with continents.
+    /// Countries pairs famous places with country shapes, famous places pairs them with flags, and
+    /// every other element pairs flags with country shapes.
     /// </summary>
     private (uint, uint) GetLeftAndRightQuizElement(uint qe)
     {
-        if (qe == (uint)QuizElementEnum.CONTINENTS)
+        if (qe == (uint)QuizElementEnum.country)
         {
-            return ((uint)QuizElementEnum.FAMOUS_PLACES, (uint)QuizElementEnum.CONTINENTS);
+            return ((uint)QuizElementEnum.famousPlace, (uint)QuizElementEnum.country);
         }
-        if (qe == (uint)QuizElementEnum.FAMOUS_PLACES)
+        if (qe == (uint)QuizElementEnum.famousPlace)
         {
-            return ((uint)QuizElementEnum.FAMOUS_PLACES, (uint)QuizElementEnum.COUNTRIES);
+            return ((uint)QuizElementEnum.famousPlace, (uint)QuizElementEnum.flag);
         }
-        return ((uint)QuizElementEnum.COUNTRIES, (uint)QuizElementEnum.CONTINENTS);
+        return ((uint)QuizElementEnum.flag, (uint)QuizElementEnum.country);
     }
 
     private PlaceDefinition GetCorrespondingPlaceDefinition(uint quizElement, int id)
     {
-        if (quizElement == (uint)QuizElementEnum.FAMOUS_PLACES)
+        if (quizElement == (uint)QuizElementEnum.famousPlace)
         {
-            // A continent has the same id as a country here, so any id is first turned into its
+            // A famous place is matched through its country, so its id is first turned into its
             // country definition.
             return DefinitionManager.GetCountryDefinition(DefinitionManager.GetFamousPlaceDefinition(id).GetCountryId());
         }

@@ -30,7 +30,7 @@ public class LighthouseMenu : BaseScene
 
     public void OnStartMemoryGame()
     {
-        OpenGameScene((uint)GameTypeEnum.MEMORY_GAME);
+        OpenGameScene((uint)GameTypeEnum.memory);
     }
 
     public void OnStarFourAnswersGame()
@@ -40,7 +40,7 @@ public class LighthouseMenu : BaseScene
 
     public void OnStartItemMatchingGame()
     {
-        OpenGameScene((uint)GameTypeEnum.ITEM_MATCHING_GAME);
+        OpenGameScene((uint)GameTypeEnum.itemMatching);
     }
 
     public void OnStartDifferencesGame()

@@ -64,6 +64,9 @@ public class MainMenu : BaseScene
         TextureButton curiositiesButton = guiLayer.GetNode<TextureButton>("Island/CuriositiesButton");
         curiositiesButton.Connect("pressed", this, nameof(OnCuriositiesButtonClick));
 
+        TextureButton travelButton = guiLayer.GetNode<TextureButton>("Island/TravelButton");
+        travelButton.Connect("pressed", this, nameof(OnStarTravelGame));
+
         TextureButton forParentsButton = guiLayer.GetNode<TextureButton>("ForParentsButton");
         forParentsButton.Connect("pressed", this, nameof(OnForParents));
 

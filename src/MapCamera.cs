@@ -58,6 +58,8 @@ public class MapCamera : Camera2D {
             HandleTouchEvent(touch);
         } else if (inputEvent is InputEventScreenDrag drag) {
             HandleDragEvent (drag);
+        } else {
+            HandleMouseScroll(inputEvent);
         }
     }
 

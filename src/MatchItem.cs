@@ -55,7 +55,7 @@ public class MatchItem : Panel, IGameItem
         string resourceFolder = Utils.GetResourceName(qe);
         // Countries show a flag on a pole and clear the main texture; other kinds clear the flag
         // and show their image.
-        if (qe == (uint)QuizElementEnum.COUNTRIES)
+        if (qe == (uint)QuizElementEnum.flag)
         {
             mainTexture.TextureNormal = null;
             flagTexture.Texture = GD.Load<Texture>($"res://resources/{resourceFolder}{placeDefinition.GetNameAsFileName(".png")}");
@@ -69,11 +69,11 @@ public class MatchItem : Panel, IGameItem
 
     private BackgroundType GetBackgroundType(uint qe)
     {
-        if (qe == (uint)QuizElementEnum.CONTINENTS)
+        if (qe == (uint)QuizElementEnum.country)
         {
             return BackgroundType.Solid;
         }
-        if (qe == (uint)QuizElementEnum.COUNTRIES)
+        if (qe == (uint)QuizElementEnum.flag)
         {
             return BackgroundType.FlagPole;
         }

@@ -157,7 +157,7 @@ public class PuzzleContainer : Control
             itemPosition.x = startX + itemNo * itemSize + RandomHelper.RandomFloat(-25, 25);
             itemPosition.y = Utils.GetScreenHeight() * 0.75f + RandomHelper.RandomFloat(-50, 50);
         }
-        else if (puzzlePlacement == PuzzlePlacement.PlacePuzzleAround)
+        else if (puzzlePlacement == PuzzlePlacement.PlacePuzzleLeftAndRight)
         {
             // Even slots go around 20% of the width and odd slots around 80%, so pieces are spread
             // on both sides of the picture.

@@ -44,6 +44,10 @@ public class ZoomedContainer : Control
         {
             HandleDragEvent(drag);
         }
+        else
+        {
+            HandleMouseScroll(inputEvent);
+        }
     }
 
     private void HandleTouchEvent(InputEventScreenTouch touch)
