@@ -55,6 +55,10 @@ public class ForParentsMenu : BaseScene {
     private void SetupProductsInScrollContainer() {
         var scene = GD.Load<PackedScene>("res://classes/utils/IapPanel.tscn");
         foreach (var info in productInfos) {
+            // A product the platform does not sell (removeAds on iOS) gets no panel.
+            if (!iapManager.IsProductSold(info.productSku)) {
+                continue;
+            }
             var panel = scene.Instance() as IapPanel;
             container.AddChild(panel);
             panel.SetupIapPanel(info.productSku, info.productName);

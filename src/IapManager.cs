@@ -137,7 +137,7 @@ public abstract class IapManager : Node
 		return !IsProductSold(sku) || IsProductOwned(sku);
 	}
 
-	private bool IsProductSold(ProductSku sku)
+	public bool IsProductSold(ProductSku sku)
 	{
 		try
 		{

@@ -43,6 +43,7 @@ public abstract class GameTest : IDisposable
             SetStatic(type, field, null);
         }
         SetStatic(typeof(MainMenu), "gamesHintShowed", false);
+        ((System.Collections.IDictionary)typeof(PackedScene).GetField("factories", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         typeof(SceneManager).GetField("sceneStack", BindingFlags.NonPublic | BindingFlags.Instance)
             .SetValue(SceneManager.GetSceneManager(), new System.Collections.Generic.Stack<string>());
 
