@@ -20,6 +20,10 @@ public static class Program
 
         for (int step = 0; step < seconds * 60 && !tree.Quitting; step++)
         {
+            if (step % 300 == 0)
+            {
+                Console.WriteLine("[time] " + step / 60 + " s");
+            }
             tree.Step(1f / 60);
         }
         Console.WriteLine("Stopped after " + seconds + " simulated seconds.");

@@ -44,8 +44,6 @@ namespace Godot
 
         public T GetParent<T>() where T : class => parent as T;
 
-        public Viewport GetViewport() => tree?.Root;
-
         public void AddChild(Node node, bool legibleUniqueName = false)
         {
             if (node.parent != null)
@@ -82,8 +80,6 @@ namespace Godot
         {
             parent?.MoveChild(this, parent.children.Count);
         }
-
-        public int GetIndex() => parent?.children.IndexOf(this) ?? 0;
 
         public Collections.Array GetChildren() => new Collections.Array(children.Cast<object>());
 

@@ -53,6 +53,7 @@ namespace Godot
                 node = (Node)Activator.CreateInstance(type);
             }
             node.Filename = ResourcePath;
+            Console.WriteLine("[instance] " + ResourcePath);
             return node;
         }
     }

@@ -155,13 +155,11 @@ namespace Godot
         {
             if (to is Vector2 v)
             {
-                var a = (Vector2)from;
-                return new Vector2(a.x + (v.x - a.x) * weight, a.y + (v.y - a.y) * weight);
+                return ((Vector2)from).LinearInterpolate(v, weight);
             }
             if (to is Color c)
             {
-                var a = (Color)from;
-                return new Color(a.r + (c.r - a.r) * weight, a.g + (c.g - a.g) * weight, a.b + (c.b - a.b) * weight, a.a + (c.a - a.a) * weight);
+                return ((Color)from).LinearInterpolate(c, weight);
             }
             float f = Convert.ToSingle(from);
             return f + (Convert.ToSingle(to) - f) * weight;
