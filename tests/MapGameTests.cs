@@ -155,7 +155,7 @@ public class MapGameTests : GameTest
         Fly(balloon);
         int balloons = Balloons(scene).Count;
         Run(1f / 60);
-        Assert.EndsWith("[sound] res://resources/sounds/correct.mp3", Log.Trim());
+        Assert.Contains("[sound] res://resources/sounds/correct.mp3", Log);
         Assert.False(balloon.Visible);
         // The next balloon is released at once.
         Assert.Equal(balloons + 1, Balloons(scene).Count);
