@@ -10,8 +10,8 @@ using Xunit;
 
 /// <summary>
 /// Plays the engine's part for a test: a fresh tree with the autoloads, the Android device plugins,
-/// its own user:// folder and the game's cached storage forgotten. The engine stand-in's lines
-/// ([scene] ..., [sound] ...) are kept in Log.
+/// its own user:// folder, the game's cached storage and the registered scene factories forgotten. The
+/// engine stand-in's lines ([scene] ..., [sound] ...) are kept in Log.
 /// </summary>
 public abstract class GameTest : IDisposable
 {
