@@ -65,10 +65,48 @@ namespace Godot
 
     public abstract class Tweener : Object
     {
-        internal abstract void Start();
+        private readonly Object target;
+        protected float delay;
+        private float elapsed;
+        private bool finished;
 
-        /// <summary>Moves on by delta; false once done, with delta cut to the time left over.</summary>
-        internal abstract bool Step(ref float delta);
+        protected Tweener(Object target)
+        {
+            this.target = target;
+        }
+
+        internal virtual void Start()
+        {
+            elapsed = 0;
+            finished = false;
+        }
+
+        /// <summary>Moves on by delta; false once done (or its target freed), with delta cut to the time left over.</summary>
+        internal bool Step(ref float delta)
+        {
+            if (finished)
+            {
+                return false;
+            }
+            if (target != null && !IsInstanceValid(target))
+            {
+                finished = true;
+                return false;
+            }
+            elapsed += delta;
+            float left = elapsed < delay ? -1 : Run(elapsed - delay);
+            if (left < 0)
+            {
+                delta = 0;
+                return true;
+            }
+            finished = true;
+            delta = left;
+            return false;
+        }
+
+        /// <summary>Does the work at the time since the delay; the time left over once done, else negative.</summary>
+        protected abstract float Run(float time);
     }
 
     public class PropertyTweener : Tweener
@@ -80,11 +118,8 @@ namespace Godot
         private object initialValue;
         private bool fromGiven;
         private bool initialPending;
-        private float delay;
-        private float elapsed;
-        private bool finished;
 
-        internal PropertyTweener(Object target, string property, object finalValue, float duration)
+        internal PropertyTweener(Object target, string property, object finalValue, float duration) : base(target)
         {
             this.target = target;
             this.property = property;
@@ -111,44 +146,24 @@ namespace Godot
 
         internal override void Start()
         {
-            elapsed = 0;
-            finished = false;
+            base.Start();
             initialPending = !fromGiven;
         }
 
-        internal override bool Step(ref float delta)
+        protected override float Run(float time)
         {
-            if (finished)
-            {
-                return false;
-            }
-            if (!IsInstanceValid(target))
-            {
-                finished = true;
-                return false;
-            }
-            elapsed += delta;
-            if (elapsed < delay)
-            {
-                delta = 0;
-                return true;
-            }
             if (initialPending)
             {
                 initialValue = target.Get(property);
                 initialPending = false;
             }
-            float time = elapsed - delay;
             if (time < duration)
             {
                 target.Set(property, Interpolate(initialValue, finalValue, time / duration));
-                delta = 0;
-                return true;
+                return -1;
             }
             target.Set(property, finalValue);
-            finished = true;
-            delta = time - duration;
-            return false;
+            return time - duration;
         }
 
         private static object Interpolate(object from, object to, float weight)
@@ -171,11 +186,8 @@ namespace Godot
         private readonly Object target;
         private readonly string method;
         private readonly Collections.Array binds;
-        private float delay;
-        private float elapsed;
-        private bool finished;
 
-        internal CallbackTweener(Object target, string method, Collections.Array binds)
+        internal CallbackTweener(Object target, string method, Collections.Array binds) : base(target)
         {
             this.target = target;
             this.method = method;
@@ -188,73 +200,28 @@ namespace Godot
             return this;
         }
 
-        internal override void Start()
+        protected override float Run(float time)
         {
-            elapsed = 0;
-            finished = false;
-        }
-
-        internal override bool Step(ref float delta)
-        {
-            if (finished)
-            {
-                return false;
-            }
-            if (!IsInstanceValid(target))
-            {
-                finished = true;
-                return false;
-            }
-            elapsed += delta;
-            if (elapsed < delay)
-            {
-                delta = 0;
-                return true;
-            }
-            finished = true;
             target.Call(method, binds?.ToArray() ?? new object[0]);
-            delta = elapsed - delay;
-            return false;
+            return time;
         }
     }
 
     public class IntervalTweener : Tweener
     {
         private readonly float time;
-        private float elapsed;
 
-        internal IntervalTweener(float time)
+        internal IntervalTweener(float time) : base(null)
         {
             this.time = time;
         }
 
-        internal override void Start()
+        protected override float Run(float elapsed)
         {
-            elapsed = 0;
-        }
-
-        internal override bool Step(ref float delta)
-        {
-            if (elapsed >= time)
-            {
-                return false;
-            }
-            elapsed += delta;
-            if (elapsed < time)
-            {
-                delta = 0;
-                return true;
-            }
-            delta = elapsed - time;
-            return false;
+            return elapsed < time ? -1 : elapsed - time;
         }
     }
 
-    /// <summary>
-    /// Runs its steps one after another; tweeners added after SetParallel() join the step before them,
-    /// until Chain(). Bound to the node that made it: paused while that node is out of the tree,
-    /// killed when it is freed.
-    /// </summary>
     public class SceneTreeTween : Object
     {
         private readonly Node boundNode;
