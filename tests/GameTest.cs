@@ -37,6 +37,7 @@ public abstract class GameTest : IDisposable
         GD.Seed(7);
         Engine.RegisterSingleton("GodotGooglePlayBilling", billing);
         Engine.RegisterSingleton("AdMob", adMob);
+        Engine.RegisterSingleton("InAppStore", new InAppStore());
         foreach (var (type, field) in new[] { (typeof(GameScoreStorage), "scores"), (typeof(PuzzleGameStorage), "savedPuzzles"),
             (typeof(ColoringGameStorage), "savedColors"), (typeof(DifferencesGameStorage), "savedDifferences") })
         {

@@ -138,11 +138,12 @@ namespace Godot
             }
         }
 
-        /// <summary>Hands an event to every node's _Input, then to every node's _UnhandledInput.</summary>
+        /// <summary>Hands an event to every node's _Input, then to every node's _UnhandledInput, last node first as Godot does.</summary>
         public void Input(InputEvent inputEvent)
         {
-            foreach (var node in Root.Subtree().ToList().Where(n => n.IsInsideTree())) node._Input(inputEvent);
-            foreach (var node in Root.Subtree().ToList().Where(n => n.IsInsideTree())) node._UnhandledInput(inputEvent);
+            var nodes = Root.Subtree().Reverse().ToList();
+            foreach (var node in nodes.Where(n => n.IsInsideTree())) node._Input(inputEvent);
+            foreach (var node in nodes.Where(n => n.IsInsideTree())) node._UnhandledInput(inputEvent);
         }
     }
 }
