@@ -9,9 +9,6 @@ using Xunit;
 /// </summary>
 public class BoardGameTests : GameTest
 {
-    private const string Scenes = "res://classes/scenes/";
-    private const string ChooseScene = Scenes + "gameChoose/GameChooseScene.tscn";
-
     [Fact]
     public void MemoryPairsUncoveredToTheEnd()
     {

@@ -7,7 +7,6 @@ using Xunit;
 /// <summary>Puzzle, coloring and differences: galleries and pages (DESIGN.md jobs 11, 12, 13).</summary>
 public class GalleryTests : GameTest
 {
-    private const string Scenes = "res://classes/scenes/";
     private static readonly Color Red = new Color(1, 0, 0), Blue = new Color(0, 0, 1);
 
     public GalleryTests()
@@ -54,12 +53,7 @@ public class GalleryTests : GameTest
         Assert.Equal(1, Sounds("correct"));
         Assert.Equal(1, adMob.FullScreenAdsShown);
 
-        Press(Gui("ExitButton"));
-        Run(1f / 60);
-        // The gallery reads the progress saved on leaving back from the file.
-        SetStatic(typeof(PuzzleGameStorage), "savedPuzzles", null);
-        Run(1);
-        Assert.Equal(gallery, CurrentScene);
+        LeaveAndReadBack(gallery, typeof(PuzzleGameStorage), "savedPuzzles", 1);
         Assert.True(Done("animals", 1));
         Assert.False(Done("animals", 0));
     }
@@ -114,12 +108,7 @@ public class GalleryTests : GameTest
         Assert.Equal(1, Sounds("correct"));
         Assert.Equal(1, adMob.FullScreenAdsShown);
 
-        Press(Gui("ExitButton"));
-        Run(1f / 60);
-        // The gallery reads the progress saved on leaving back from the file.
-        SetStatic(typeof(ColoringGameStorage), "savedColors", null);
-        Run(1);
-        Assert.Equal(gallery, CurrentScene);
+        LeaveAndReadBack(gallery, typeof(ColoringGameStorage), "savedColors", 1);
         Assert.True(Done("world", 0));
         Assert.False(Done("world", 1));
     }
@@ -220,12 +209,7 @@ public class GalleryTests : GameTest
         Assert.Equal(1, Sounds("game_ended"));
         Assert.Equal(1, adMob.FullScreenAdsShown);
 
-        Press(Gui("ExitButton"));
-        Run(1f / 60);
-        // The gallery reads the progress saved on leaving back from the file.
-        SetStatic(typeof(DifferencesGameStorage), "savedDifferences", null);
-        Run(0.1f);
-        Assert.Equal(gallery, CurrentScene);
+        LeaveAndReadBack(gallery, typeof(DifferencesGameStorage), "savedDifferences", 0.1f);
         Assert.True(Done("animals", 1));
         Assert.False(Done("animals", 0));
     }
@@ -266,6 +250,16 @@ public class GalleryTests : GameTest
     }
 
     // Scenes and pages as their scene files would hold them.
+
+    /// <summary>Leaves the page; the gallery reads the progress saved on leaving back from the file.</summary>
+    private void LeaveAndReadBack(string gallery, Type storage, string cache, float seconds)
+    {
+        Press(Gui("ExitButton"));
+        Run(1f / 60);
+        SetStatic(storage, cache, null);
+        Run(seconds);
+        Assert.Equal(gallery, CurrentScene);
+    }
 
     private static void RegisterPages(GalleryDir dir, Func<Node> page) =>
         dir.GetSubDirs().SelectMany(s => s.elementPaths).ToList().ForEach(path => PackedScene.Register(path, page));

@@ -15,6 +15,8 @@ using Xunit;
 /// </summary>
 public abstract class GameTest : IDisposable
 {
+    protected const string Scenes = "res://classes/scenes/";
+    protected const string ChooseScene = Scenes + "gameChoose/GameChooseScene.tscn";
     protected readonly SceneTree tree;
     protected readonly GodotGooglePlayBilling billing = new GodotGooglePlayBilling();
     protected readonly AdMob adMob = new AdMob();
@@ -63,7 +65,7 @@ public abstract class GameTest : IDisposable
     /// <summary>Changes to a scene (under res://classes/scenes/) and runs one frame.</summary>
     protected T Open<T>(string scene) where T : Node
     {
-        tree.ChangeScene("res://classes/scenes/" + scene);
+        tree.ChangeScene(Scenes + scene);
         Run(1f / 60);
         return (T)tree.CurrentScene;
     }

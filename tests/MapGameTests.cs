@@ -9,9 +9,6 @@ using Xunit;
 /// </summary>
 public class MapGameTests : GameTest
 {
-    private const string Scenes = "res://classes/scenes/";
-    private const string ChooseScene = Scenes + "gameChoose/GameChooseScene.tscn";
-
     public MapGameTests()
     {
         // The scene files: the map with its sprites, and the parts that the scenes enumerate.

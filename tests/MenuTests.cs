@@ -6,7 +6,6 @@ using Xunit;
 /// <summary>The main menu, the parents' check, the lighthouse menu, curiosities and badges.</summary>
 public class MenuTests : GameTest
 {
-    private const string Scenes = "res://classes/scenes/";
     private const string Sounds = "[sound] res://resources/sounds/";
 
     private string[] SoundLines => Log.Split('\n').Select(l => l.Trim()).Where(l => l.StartsWith(Sounds)).ToArray();

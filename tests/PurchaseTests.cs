@@ -9,7 +9,6 @@ using Xunit;
 /// <summary>Level choice, the parents' menu and the purchases behind them (jobs 3, 16, 17).</summary>
 public class PurchaseTests : GameTest, IDisposable
 {
-    private const string ChooseScene = "res://classes/scenes/gameChoose/GameChooseScene.tscn";
     private const string ParentsMenu = "res://classes/scenes/ForParentsMenu.tscn";
     private const string FindGame = "res://classes/scenes/findGame/FindGameScene.tscn";
     private static readonly string[] AndroidSkus = { "remove_ads", "unlock_foods", "unlock_all", "unlock_differences" };
