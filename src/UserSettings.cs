@@ -24,10 +24,12 @@ public class UserSettings {
     }
 
     public void SetLanguageId(int value) {
+        LoadFileIfNeeded();
         languageId = value;
     }
 
     public void SetSoundEnabled(bool value) {
+        LoadFileIfNeeded();
         soundEnabled = value;
     }
     

@@ -11,6 +11,7 @@ public class PurchaseTests : GameTest, IDisposable
 {
     private const string ParentsMenu = "res://classes/scenes/ForParentsMenu.tscn";
     private const string FindGame = "res://classes/scenes/findGame/FindGameScene.tscn";
+    private const string SoundButton = "GuiLayer/SoundPlate/SoundButton";
     private static readonly string[] AndroidSkus = { "remove_ads", "unlock_foods", "unlock_all", "unlock_differences" };
     private readonly int languageId = LanguageManager.GetCurrentLanguageId();
 
@@ -106,12 +107,14 @@ public class PurchaseTests : GameTest, IDisposable
     public void ParentsMenuJob()
     {
         LanguageManager.ChangeLanguage(1);
+        Open<MainMenu>("MainMenu.tscn").GetNode<TextureButton>(SoundButton).EmitSignal("toggled", true);
         var menu = Open<ForParentsMenu>("ForParentsMenu.tscn");
         var language = menu.GetNode<OptionButton>("GuiLayer/LanguageButton");
         Assert.Equal(1, language.Selected);
         language.EmitSignal("item_selected", 2);
         Assert.Equal("es_ES", TranslationServer.GetLocale());
-        Assert.Equal(2, new UserSettings().GetLanguageId());
+        // The language is saved beside the sound turned off on the main menu, which stays off.
+        Assert.Equal((2, false), (new UserSettings().GetLanguageId(), new UserSettings().IsSoundEnabled()));
 
         var panels = Panels(menu);
         Assert.Equal(new[] { "UNLOCK_ALL_TR", "REMOVE_ADS_TR", "UNLOCK_FOODS_TR", "UNLOCK_DIFFERENCES_TR" },
@@ -131,6 +134,8 @@ public class PurchaseTests : GameTest, IDisposable
         menu.GetNode<TextureButton>("GuiLayer/RateAppButton").EmitSignal("pressed");
         menu.GetNode<TextureButton>("GuiLayer/PrivacyPolicyButton").EmitSignal("pressed");
         Assert.Contains("[shell] https://play.google.com/store/apps/details?id=APP_ID_PLACEHOLDER\n[shell] https://app-site.example/", Log);
+        Assert.True(Open<MainMenu>("MainMenu.tscn").GetNode<TextureButton>(SoundButton).Pressed);
+        Assert.Equal(2, new UserSettings().GetLanguageId());
     }
 
     [Fact]
