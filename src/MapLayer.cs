@@ -99,16 +99,18 @@ public class MapLayer : Node2D {
     }
 
     /// <summary>
-    /// Searches from the last child so the element drawn on top wins when sprites overlap.
+    /// The element drawn on top wins when sprites overlap: the highest ZIndex, and among equal
+    /// ones the last child.
     /// </summary>
     public MapElement FindElementAtPosition(Vector2 point) {
+        MapElement found = null;
         for (int i = activeElements.GetChildCount() - 1; i >= 0; --i) {
             MapElement element = activeElements.GetChild(i) as MapElement;
-            if (element != null && element.GetRect().HasPoint(element.ToLocal(point))) {
-                return element;
+            if (element != null && element.GetRect().HasPoint(element.ToLocal(point)) && (found == null || element.ZIndex > found.ZIndex)) {
+                found = element;
             }
         }
-        return null;
+        return found;
     }
 
     /// <summary>

@@ -222,6 +222,10 @@ public class MapGameTests : GameTest
         Tap(map, germany.Position + new Vector2(20, 0));
         Assert.Equal(new[] { "map", "selected Germany" }, heard.Take());
         Assert.Equal(1f, france.Scale.x);
+        // Chosen, Germany has grown and is drawn above France, now moved partly under it.
+        france.Position = germany.Position + new Vector2(40, 0);
+        Tap(map, germany.Position + new Vector2(20, 0));
+        Assert.Equal(new[] { "map", "second Germany" }, heard.Take());
         Tap(map, new Vector2(600, 300));
         Assert.Equal(new[] { "map", "selected none" }, heard.Take());
         Assert.Equal(1f, germany.Scale.x);
