@@ -98,6 +98,13 @@ public class GalleryTests : GameTest
         var parts = Parts();
         Tap(Center(parts[1]));
         Assert.Equal(Red, parts[1].Modulate);
+        // The random pencil takes the other of the page's two colors on each stroke after its first.
+        Press(pencils[2]);
+        Assert.Equal(new[] { 1f, 1f, 1.1f }, pencils.Select(p => p.RectScale.x));
+        Tap(Center(parts[1]));
+        Color first = parts[1].Modulate;
+        Tap(Center(parts[1]));
+        Assert.Equal(new[] { Blue, Red }, new[] { first, parts[1].Modulate }.OrderBy(c => c.r));
         Press(pencils[1]);
         Assert.Equal(new[] { 1f, 1.1f, 1f }, pencils.Select(p => p.RectScale.x));
         Tap(Center(parts[1]));

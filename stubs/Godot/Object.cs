@@ -76,11 +76,15 @@ namespace Godot
             }
         }
 
-        /// <summary>Calls a method by its name, private ones too, converting numbers to the parameter types.</summary>
+        /// <summary>Calls a method by its name, private ones of base classes too, converting numbers to the parameter types.</summary>
         public object Call(string method, params object[] args)
         {
             args = args ?? new object[0];
-            var candidates = GetType().GetMethods(Members).Where(m => m.Name == method).ToList();
+            var candidates = new List<MethodInfo>();
+            for (var t = GetType(); t != null; t = t.BaseType)
+            {
+                candidates.AddRange(t.GetMethods(Members | BindingFlags.DeclaredOnly).Where(m => m.Name == method));
+            }
             foreach (var m in candidates)
             {
                 var parameters = m.GetParameters();
