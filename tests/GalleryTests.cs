@@ -364,9 +364,7 @@ public class GalleryTests : GameTest
         Assert.Equal(scene, CurrentScene);
         var panel = (ProtectionPanel)Gui("ProtectionPanel");
         Assert.True(panel.Visible);
-        var factors = panel.GetNode<Label>("QuestionLabel").Text.Split(' ');
-        string answer = (int.Parse(factors[0]) * int.Parse(factors[2])).ToString();
-        Press(panel.GetChildren().OfType<StandardButton>().Single(b => b.GetLabelText() == answer));
+        Answer(panel, true);
         Assert.Contains("[scene] " + Scenes + "ForParentsMenu.tscn", Log);
         OpenGallery(scene.Substring(Scenes.Length));
     }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using AndroidInAppPurchasesWithCSharp.GodotGooglePlayBilling;
 using Godot;
@@ -68,6 +69,15 @@ public abstract class GameTest : IDisposable
         tree.ChangeScene(Scenes + scene);
         Run(1f / 60);
         return (T)tree.CurrentScene;
+    }
+
+    /// <summary>Presses the parents' check's button with the right answer, or with a wrong one.</summary>
+    protected static void Answer(ProtectionPanel panel, bool right)
+    {
+        string[] question = panel.GetNode<Label>("QuestionLabel").Text.Split(' ');
+        string product = (int.Parse(question[0]) * int.Parse(question[2])).ToString();
+        Enumerable.Range(1, 3).Select(i => panel.GetNode<StandardButton>("AnswerButton" + i))
+            .First(button => (button.GetLabelText() == product) == right).EmitSignal("pressed");
     }
 
     /// <summary>Steps the tree at 60 frames a second.</summary>

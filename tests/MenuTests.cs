@@ -126,7 +126,8 @@ public class MenuTests : GameTest
         Press<TextureButton>(menu, "GuiLayer/ForParentsButton");
         Assert.True(panel.Visible);
 
-        Press<StandardButton>(panel, "AnswerButton" + (WrongAnswer(panel) + 1));
+        Answer(panel, false);
+        Run(1f / 60);
         Assert.True(panel.Visible);
         Assert.Equal(Scenes + "MainMenu.tscn", CurrentScene);
 
@@ -136,7 +137,8 @@ public class MenuTests : GameTest
         Assert.False(tree.Quitting);
 
         Press<TextureButton>(menu, "GuiLayer/ForParentsButton");
-        Press<StandardButton>(panel, "AnswerButton" + (RightAnswer(panel) + 1));
+        Answer(panel, true);
+        Run(1f / 60);
         Assert.False(panel.Visible);
         Assert.Equal(Scenes + "ForParentsMenu.tscn", CurrentScene);
 
@@ -189,11 +191,11 @@ public class MenuTests : GameTest
             var answers = Answers(panel);
             Assert.Equal(3, answers.Distinct().Count());
             Assert.Single(answers, x => x == a * b);
-            panel.GetNode<StandardButton>("AnswerButton" + (WrongAnswer(panel) + 1)).EmitSignal("pressed");
+            Answer(panel, false);
             Assert.True(panel.Visible);
             Assert.False(passed);
         }
-        panel.GetNode<StandardButton>("AnswerButton" + (RightAnswer(panel) + 1)).EmitSignal("pressed");
+        Answer(panel, true);
         Assert.False(panel.Visible);
         Assert.True(passed);
     }
@@ -280,16 +282,6 @@ public class MenuTests : GameTest
 
     private static int[] Answers(ProtectionPanel panel) =>
         Enumerable.Range(1, 3).Select(i => int.Parse(panel.GetNode<StandardButton>("AnswerButton" + i).GetLabelText())).ToArray();
-
-    private static int Product(ProtectionPanel panel)
-    {
-        var match = Regex.Match(panel.GetNode<Label>("QuestionLabel").Text, @"(\d+) × (\d+)");
-        return int.Parse(match.Groups[1].Value) * int.Parse(match.Groups[2].Value);
-    }
-
-    private static int RightAnswer(ProtectionPanel panel) => System.Array.IndexOf(Answers(panel), Product(panel));
-
-    private static int WrongAnswer(ProtectionPanel panel) => System.Array.FindIndex(Answers(panel), x => x != Product(panel));
 
     private class Callback : Godot.Object
     {

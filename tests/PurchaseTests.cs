@@ -65,7 +65,7 @@ public class PurchaseTests : GameTest, IDisposable
         Assert.False(check.Visible);
         Assert.Equal(ChooseScene, CurrentScene);
         Level(scene, "food", "europe").EmitSignal("pressed");
-        PassCheck(check);
+        Answer(check, true);
         Run(0.1f);
         Assert.Equal(ParentsMenu, CurrentScene);
 
@@ -309,14 +309,6 @@ public class PurchaseTests : GameTest, IDisposable
         panel.GetNode<Label>("PurchasedLabel").Visible && !panel.GetNode<StandardButton>("Button").Visible;
 
     private IEnumerable<string> Sounds(string name) => Log.Split('\n').Where(line => line == "[sound] res://resources/sounds/" + name);
-
-    private static void PassCheck(ProtectionPanel check)
-    {
-        string[] question = check.GetNode<Label>("QuestionLabel").Text.Split(' ');
-        string answer = (int.Parse(question[0]) * int.Parse(question[2])).ToString();
-        Enumerable.Range(1, 3).Select(i => check.GetNode<StandardButton>("AnswerButton" + i))
-            .First(b => b.GetLabelText() == answer).EmitSignal("pressed");
-    }
 
     private static ConfigFile Cache()
     {
