@@ -65,7 +65,7 @@ namespace Godot
 
     public abstract class Tweener : Object
     {
-        private readonly Object target;
+        protected readonly Object target;
         protected float delay;
         private float elapsed;
         private bool finished;
@@ -111,7 +111,6 @@ namespace Godot
 
     public class PropertyTweener : Tweener
     {
-        private readonly Object target;
         private readonly string property;
         private readonly object finalValue;
         private readonly float duration;
@@ -121,7 +120,6 @@ namespace Godot
 
         internal PropertyTweener(Object target, string property, object finalValue, float duration) : base(target)
         {
-            this.target = target;
             this.property = property;
             this.finalValue = finalValue;
             this.duration = duration;
@@ -183,13 +181,11 @@ namespace Godot
 
     public class CallbackTweener : Tweener
     {
-        private readonly Object target;
         private readonly string method;
         private readonly Collections.Array binds;
 
         internal CallbackTweener(Object target, string method, Collections.Array binds) : base(target)
         {
-            this.target = target;
             this.method = method;
             this.binds = binds;
         }
