@@ -59,8 +59,7 @@ public class ItemMatchingGameScene : GameScene
             leftIds.RemoveWhere((int id) => !DefinitionManager.GetFamousPlaceDefinition(id).HasCountry());
         }
 
-        // Caps the pairs at 3, 4 or 5; with 3 or fewer elements available the size is still 3,
-        // which assumes at least 3 ids remain.
+        // Caps the pairs at 3, 4 or 5; with 3 or fewer elements available each of them is used.
         int gameSize = CalculateGameSize(leftIds.Count);
 
         gameScore = new GameScore(gameSize);
@@ -96,13 +95,13 @@ public class ItemMatchingGameScene : GameScene
     }
 
     /// <summary>
-    /// 3 or fewer gives 3, 11 or more gives 5, anything between gives 4.
+    /// 3 or fewer gives that many, 11 or more gives 5, anything between gives 4.
     /// </summary>
     private int CalculateGameSize(int elementsCount)
     {
         if (elementsCount <= 3)
         {
-            return 3;
+            return elementsCount;
         }
         if (elementsCount >= 11)
         {

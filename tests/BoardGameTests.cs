@@ -124,6 +124,11 @@ public class BoardGameTests : GameTest
         Assert.Equal(5, lines.Count);
         Run(5f);
         AssertGameEnded(scene, score: 5, errors: 1, stars: 2);
+
+        // A region with fewer than three flags (Antarctica has none) gives as many pairs as flags.
+        GameChooseScene.SharedInfo.gameMode = new GameMode(GameType.itemMatching, QuizElement.flag, RegionFlag.antarctica, QuizFlag.useInGame);
+        scene = Open<ItemMatchingGameScene>("itemMatching/ItemMatchingGameScene.tscn");
+        Assert.Empty(scene.GetNode<Control>("GuiLayer/ItemPanel/Container").GetChildren());
     }
 
     [Fact]
