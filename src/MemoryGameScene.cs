@@ -168,7 +168,7 @@ public class MemoryGameScene : GameScene
     /// </summary>
     public void OnUncoverMemoryButton(MemoryButton button)
     {
-        if (firstUncover == null || secondUncover == null)
+        if (firstUncover == null || secondUncover != button)
         {
             return;
         }

@@ -27,6 +27,12 @@ public class BoardGameTests : GameTest
         Run(0.6f);
         Assert.False(first.GetNode<TextureRect>("MainTexture").Visible);
         Assert.False(other.GetNode<TextureRect>("MainTexture").Visible);
+        // The second card pressed while the first still turns: the pair is compared once.
+        first.EmitSignal("button_up");
+        Run(0.1f);
+        Flip(other);
+        tree.Input(new InputEventScreenTouch { Pressed = true });
+        Run(0.6f);
 
         foreach (var pair in pairs)
         {
@@ -35,7 +41,7 @@ public class BoardGameTests : GameTest
         }
         Assert.Contains("[sound] res://resources/sounds/game_ended.mp3", Log);
         Run(6f);
-        AssertGameEnded(scene, score: 6, errors: 1, stars: 3);
+        AssertGameEnded(scene, score: 6, errors: 2, stars: 3);
     }
 
     [Fact]
