@@ -16,9 +16,9 @@ public sealed class SceneManager
 	}
 
 	public string PopScene(string sceneName) {
-		// An empty name pops whatever is on top. Peek throws on an empty stack, also after popping
-		// the last entry.
-		if(sceneName != "" && sceneStack.Peek() != sceneName)
+		// An empty name pops whatever is on top. The last entry stays: with nothing to go back to,
+		// "" is returned.
+		if(sceneStack.Count < 2 || sceneName != "" && sceneStack.Peek() != sceneName)
 			return "";
 
 		sceneStack.Pop();

@@ -232,7 +232,8 @@ public class StorageAndRulesTests : GameTest
             menu = (MainMenu)tree.CurrentScene;
         }
 
-        // The stack: repeated pushes count once, a pop names the scene it leaves or the top ("").
+        // The stack: repeated pushes count once, a pop names the scene it leaves or the top (""),
+        // and the last scene has nothing to go back to.
         SceneManager scenes = SceneManager.GetSceneManager();
         scenes.PushScene("a");
         scenes.PushScene("b");
@@ -240,6 +241,9 @@ public class StorageAndRulesTests : GameTest
         Assert.Equal("", scenes.PopScene("a"));
         Assert.Equal("a", scenes.PopScene("b"));
         Assert.Equal("res://classes/scenes/MainMenu.tscn", scenes.PopScene(""));
+        Assert.Equal("", scenes.PopScene(""));
+        scenes.PushScene("a");
+        Assert.Equal("res://classes/scenes/MainMenu.tscn", scenes.PopScene("a"));
     }
 
     [Fact]
