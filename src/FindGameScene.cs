@@ -222,10 +222,10 @@ public class FindGameScene : GameScene {
     /// stops the animation. Each step disconnects itself so it runs once per clip.
     /// </summary>
     private void PlayFindQuestion() {
-        DisconnectAudio("PlayFindQuestion");
         if (audioPlayer.Playing || elementToFind == null) {
             return;
         }
+        DisconnectAudio("PlayFindQuestion");
         animatedSprite.Play("part1");
         PlayAudioLocalized(audioPlayer, "find.mp3");
         ConnectAudio("PlayCountryName");
