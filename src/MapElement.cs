@@ -111,9 +111,11 @@ public abstract class MapElement : Sprite {
     }
 
     /// <summary>
-    /// Resets Back scale so a half-finished flip does not leave it squeezed.
+    /// A running flip is finished first, so it neither leaves the element squeezed nor changes the
+    /// sides afterwards; Back's scale is reset as well.
     /// </summary>
     public void SetCovered(bool isCovered) {
+        FinishCurrentTweenAnimation();
         backSprite.Visible = isCovered;
         backSprite.Scale = Vector2.One;
         faceSprite.Visible = !isCovered;
