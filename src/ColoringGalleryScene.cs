@@ -108,7 +108,7 @@ public class ColoringGalleryScene : GalleryScene
 				OpenNewScene("coloringGame/ColoringGameScene.tscn");
 			}
 		}
-		else
+		else if (isGalleryCreated)
 		{
 			protectionPanel.OpenPanel();
 		}

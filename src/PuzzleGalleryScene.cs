@@ -98,8 +98,8 @@ public class PuzzleGalleryScene : GalleryScene
 	}
 
 	/// <summary>
-	/// Locked categories open the parent check instead of the game; purchased ones wait until the
-	/// gallery is fully built.
+	/// Locked categories open the parent check instead of the game; both wait until the gallery is
+	/// fully built.
 	/// </summary>
 	private void OpenPuzzleGame(int subDir, int element, bool isPurchased) {
 		if(isPurchased) {
@@ -107,7 +107,7 @@ public class PuzzleGalleryScene : GalleryScene
 				PuzzleGameScene.puzzleDirs.SetCurrentElement(subDir, element);
 				OpenNewScene("puzzle/PuzzleGameScene.tscn");
 			}
-		} else {
+		} else if(isGalleryCreated) {
 			protectionPanel.OpenPanel();
 		}
 	}
